@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace AppodealAds.Unity.Common
+{
+    public interface IPermissionGrantedListener    {
+        void writeExternalStorageResponse(int result);
+        void accessCoarseLocationResponse(int result);
+    }   
+}
