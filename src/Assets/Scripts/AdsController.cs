@@ -25,6 +25,7 @@ public class AdsController : MonoBehaviour, IRewardedVideoAdListener, IInterstit
 
             // Setting Rewarded Video callbacks
             Appodeal.setRewardedVideoCallbacks(this);
+            Appodeal.setInterstitialCallbacks(this);
         }, 1f));
     }
 

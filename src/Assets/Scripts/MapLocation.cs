@@ -1,0 +1,10 @@
+public class MapLocation
+{
+    public enum MapLocationType
+    {
+        Shore,
+        Houseyard,
+        Akihabara,
+        Count
+    }
+}
