@@ -137,7 +137,7 @@ public static class Scene
         for (int i = 0; i < 3; i++)
             m.buttonIcons[i] = Sprite("Location-" + i, h.mapWindow.transform, "closedmap");
         Label("Label", Node("ButtonMissions", h.mapWindow.transform).transform, "ui.missions_title");
-        m.buyLocationWindow = Window("BuyLocationWindow", h.mapWindow.transform);
+        m.buyLocationWindow = Window("BuyLocationWindow", hud);
         m.buyLocationWindowDescLabel = Label("DescLabel", m.buyLocationWindow.transform);
         m.buyLocationWindowPriceLabel = Label("PriceLabel", m.buyLocationWindow.transform);
         m.locationIconSprite = Sprite("LocationIcon", m.buyLocationWindow.transform);

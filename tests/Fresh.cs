@@ -12,7 +12,8 @@ using Xunit;
 
 public static class Fresh
 {
-    static readonly string[] gameAssemblies = { "Tests", "Example", "Game", "Stubs" };
+    // the serializer too: its type cache would hand a later load the save types of an earlier one
+    static readonly string[] gameAssemblies = { "Tests", "Example", "Game", "Stubs", "System.Runtime.Serialization.Formatters" };
 
     // Outside a fresh load: runs the calling test again inside one, with a new data folder, and answers true.
     // Inside: answers false, and the test goes on.

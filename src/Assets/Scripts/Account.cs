@@ -280,7 +280,7 @@ public static class Account
         for (int i = 0; i < numberOfK; i++)
             Ks += "K";
 
-        return value.ToString("##.##") + Ks;
+        return value.ToString("0.##") + Ks;
     }
 
     const long Quintillion = 1000000000000000000;

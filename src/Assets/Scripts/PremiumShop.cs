@@ -72,7 +72,7 @@ public class PremiumShop : MonoBehaviour
         piggiBankPriceIcon.aspectRatio = (float)piggiBankPriceIcon.GetAtlasSprite().width / piggiBankPriceIcon.GetAtlasSprite().height;
         piggiBankPriceIcon.SetDimensions(0, 78);
 
-        if (Account.PiggiBankLevel < Account.PIGGIBANK_SECONDS_PER_LEVEL.Length - 2)
+        if (Account.PiggiBankLevel <= Account.PIGGIBANK_SECONDS_PER_LEVEL.Length - 2)
         {
             piggiBankDesc.text = Account.PIGGIBANK_SECONDS_PER_LEVEL[Account.PiggiBankLevel] / 60 +
             "m->" + Account.PIGGIBANK_SECONDS_PER_LEVEL[Account.PiggiBankLevel + 1] / 60 + "m";

@@ -216,7 +216,7 @@ public class HUD : MonoBehaviour
     {
         boostersButtonExclMark.SetActive(false);
         premiumShop.SetActive(!premiumShop.activeSelf);
-        premiumShop.GetComponentInChildren<UIScrollView>().ResetPositionBottom();
+        premiumShop.GetComponentInChildren<UIScrollView>(true).ResetPositionBottom();
         premiumShop.transform.localScale = new Vector3(0.8f, 0.8f, 0);
         if (premiumShop.activeSelf)
         {
@@ -397,7 +397,7 @@ public class HUD : MonoBehaviour
     public void OnPremiumShopButton()
     {
         premiumShop.SetActive(!premiumShop.activeSelf);
-        premiumShop.GetComponentInChildren<UIScrollView>().ResetPosition();
+        premiumShop.GetComponentInChildren<UIScrollView>(true).ResetPosition();
         premiumShop.transform.localScale = new Vector3(0.8f, 0.8f, 0);
         if (premiumShop.activeSelf)
         {
