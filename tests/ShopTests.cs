@@ -60,10 +60,12 @@ public class ShopTests
         Host.Run("click PremiumShop FreeNekoForAds");
         Host.Run("wait 1");
         Assert.Equal(6, Account.Nekos);
+        var output = Fresh.Output();
         Host.Run("click PremiumShop DoubleCoins");
         Host.Run("wait 1");
         Assert.InRange(GameController.Instance().DoubleCointTimer, 7190, 7200);
         Assert.False(shop.gameObject.activeSelf);
+        Assert.Contains("[Analytics] CallRewardedAd type=DoubleCoins", output.ToString());
     }
 
     [Fact]
