@@ -105,7 +105,7 @@ public static class Scene
         Label("TitleLabel", shop, "ui.char_shop_title");
         var item = Node("Item-0", Node("PanelItems", shop, typeof(UIScrollView)).transform, typeof(UIWidget)).transform;
         Label("PriceLabel", Node("ButtonBuy-0", item).transform);
-        Label("AdsLabel", Inactive(Node("ButtonBuy-ads-0", item)).transform, "ui.missions_ads");
+        Inactive(Node("ButtonBuy-ads-0", item));
         Label("NameLabel", item);
         Label("IncomLabel", item);
         Sprite("CharIcon", Node("PortraitBg", item).transform);

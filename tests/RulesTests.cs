@@ -151,6 +151,9 @@ public class RulesTests
         Assert.Equal("5.4K", Piggy(1, 2, 10));
         Assert.Equal("7.2K", Piggy(0, 1, 1.5));
         Assert.Equal("7.2K", Piggy(0, 5, 5));
+        var coins = Account.Coins;
+        Assert.Equal("0", Piggy(0, -1 / 60.0, 5));
+        Assert.Equal(coins, Account.Coins);
     }
 
     static string Piggy(int level, double awayHours, double doubleCoinsHoursAgo)

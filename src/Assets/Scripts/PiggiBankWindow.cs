@@ -21,7 +21,7 @@ public class PiggiBankWindow : MonoBehaviour
         secondsDoubleCoinsBoost = (secondsDoubleCoinsBoost > 0 ? secondsDoubleCoinsBoost : 0);
         var aaa = (int)(Account.LastLoginDate.AddSeconds(secondsDoubleCoinsBoost) - DateTime.Now).TotalSeconds;
         secondsDoubleCoinsBoost = (aaa > 0 ? secondsDoubleCoinsBoost - aaa : secondsDoubleCoinsBoost);
-        secondsDoubleCoinsBoost = Math.Min(secondsDoubleCoinsBoost, totalSeconds);
+        secondsDoubleCoinsBoost = Mathf.Clamp(secondsDoubleCoinsBoost, 0, totalSeconds);
         secondsNoBoost = secondsNoBoost - secondsDoubleCoinsBoost;
 
         var t = TimeSpan.FromSeconds(totalSeconds);
