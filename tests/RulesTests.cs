@@ -16,7 +16,7 @@ public class RulesTests
         Assert.Equal(7355, Character.CoinsOnLevel(25));
         Account.UnlockedLocations.Add(1);
         Assert.Equal(54108139, Character.CoinsOnLevel(13));
-        Assert.Equal(new long[] { 500, 3645, 1000, 51000 }, new[] { Character.Price(1, 0), Character.Price(1, 2), Character.Price(2, 0), Character.Price(7, 0) });
+        Assert.Equal(new long[] { 500, 3645, 1000, 122000 }, new[] { Character.Price(1, 0), Character.Price(1, 2), Character.Price(2, 0), Character.Price(7, 0) });
         Account.IncrementBoughtCharacters(1);
         Assert.Equal(1350, Character.Price(1));
     }
@@ -151,6 +151,7 @@ public class RulesTests
         Assert.Equal("5.4K", Piggy(1, 2, 10));
         Assert.Equal("7.2K", Piggy(0, 1, 1.5));
         Assert.Equal("7.2K", Piggy(0, 5, 5));
+        Assert.Equal("5.4K", Piggy(0, 1, 0.5));
         var coins = Account.Coins;
         Assert.Equal("0", Piggy(0, -1 / 60.0, 5));
         Assert.Equal(coins, Account.Coins);

@@ -14,7 +14,7 @@ public class ShopTests
     {
         if (Fresh.Isolate(this)) return;
         Account.Coins = 2000;
-        Play.Start(7);
+        Play.Start(7, 7);
         Host.Run("wait 1");
         var output = Fresh.Output();
         Host.Run("click HUD OnBuyCharacterButton");
@@ -22,7 +22,7 @@ public class ShopTests
         Assert.Equal("500", Text(shop, "Background/PanelItems/Item-0/ButtonBuy-0/PriceLabel"));
         Host.Run("click HUD OnBuyCharacter ButtonBuy-0");
         Assert.Equal(1500, Account.Coins);
-        Assert.Equal(new[] { 7, -1, -1 }, Levels);
+        Assert.Equal(new[] { 7, 7, -1, -1 }, Levels);
         Assert.Equal("1.35K", Text(shop, "Background/PanelItems/Item-0/ButtonBuy-0/PriceLabel"));
         Assert.Equal("Bought: 1", Text(shop, "Background/PanelItems/Item-0/BoughtAmountLabel"));
         Assert.False(shop.transform.Find("Background/PanelItems/Item-2/ButtonBuy-ads-2").gameObject.activeSelf);
@@ -32,6 +32,15 @@ public class ShopTests
         Assert.Equal(-4, Field.Last().level);
         Assert.Equal(new Dictionary<int, int> { { 1, 1 }, { 4, 1 } }, Account.BoughtCharactersAmount);
         Assert.Contains("[Analytics] CallRewardedAd type=NewChar charLevel=4", output.ToString());
+        // with a character on the next location, the store's last item is that location's: it keeps its ad button when the store is rebuilt
+        Account.UnlockedLocations.Add(1);
+        Account.MapLocationData[1].charactersList.Add(16);
+        Host.Run("click HUD OnBuyCharacterButton");
+        Host.Run("click HUD OnBuyCharacterButton");
+        Host.Run("click HUD OnBuyCharacterButton");
+        Host.Run("drag 0 1");
+        Host.Run("click HUD OnBuyCharacterButton");
+        Assert.True(shop.transform.Find("Background/PanelItems/Item-12/ButtonBuy-ads-12").gameObject.activeSelf);
     }
 
     [Fact]

@@ -20,6 +20,7 @@ public class UiTests
         Engine.Step(Host.FRAME);
         Assert.True(widget.hitCheck(new Vector3(50, 20, 0)));
         Assert.False(widget.hitCheck(new Vector3(150, -20, 0)));
+        Assert.False(widget.hitCheck(new Vector3(-50, 20, 0)));
     }
 
     [Fact]

@@ -151,6 +151,9 @@ public class WindowTests
         Host.Run("click PiggiBank ClameReward");
         Assert.Equal(coins + 3600, Account.Coins);
         Assert.False(piggy.gameObject.activeSelf);
+        Host.Run("click HUD OnPiggiBank");
+        Assert.Equal("0", piggy.goldLabel.text);
+        Host.Run("click HUD OnPiggiBank");
         Account.LastLoginDate = DateTime.Now.AddMinutes(-30);
         Host.Run("click HUD OnPiggiBank");
         Host.Run("wait 1");

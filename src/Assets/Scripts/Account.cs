@@ -235,7 +235,7 @@ public static class Account
             if (File.Exists(Application.persistentDataPath + "/kawaii.clicker"))
             {
                 BinaryFormatter bf = new BinaryFormatter();
-                FileStream file = File.Open(Application.persistentDataPath + "/kawaii.clicker", FileMode.Open);
+                using FileStream file = File.Open(Application.persistentDataPath + "/kawaii.clicker", FileMode.Open);
                 storableData = (AccountStorableData)bf.Deserialize(file);
                 file.Close();
 

@@ -88,7 +88,7 @@ public class Character : MonoBehaviour
             return 1;
         }
 
-        return CoinsOnLevelRaw(level - 1) * mult;
+        return CoinsOnLevelRaw(level - 1, mult) * mult;
     }
 
     public static long Price(int level, int boughtAmount)

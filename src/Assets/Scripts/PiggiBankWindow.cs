@@ -17,9 +17,10 @@ public class PiggiBankWindow : MonoBehaviour
         secondsNoBoost = totalSeconds;
 
 
-        secondsDoubleCoinsBoost = (int)(Account.DoubleCoinsStartDate.AddSeconds(7200) - Account.LastLoginDate).TotalSeconds;
+        var boostFrom = Account.DoubleCoinsStartDate > Account.LastLoginDate ? Account.DoubleCoinsStartDate : Account.LastLoginDate;
+        secondsDoubleCoinsBoost = (int)(Account.DoubleCoinsStartDate.AddSeconds(7200) - boostFrom).TotalSeconds;
         secondsDoubleCoinsBoost = (secondsDoubleCoinsBoost > 0 ? secondsDoubleCoinsBoost : 0);
-        var aaa = (int)(Account.LastLoginDate.AddSeconds(secondsDoubleCoinsBoost) - DateTime.Now).TotalSeconds;
+        var aaa = (int)(boostFrom.AddSeconds(secondsDoubleCoinsBoost) - DateTime.Now).TotalSeconds;
         secondsDoubleCoinsBoost = (aaa > 0 ? secondsDoubleCoinsBoost - aaa : secondsDoubleCoinsBoost);
         secondsDoubleCoinsBoost = Mathf.Clamp(secondsDoubleCoinsBoost, 0, totalSeconds);
         secondsNoBoost = secondsNoBoost - secondsDoubleCoinsBoost;
@@ -34,6 +35,7 @@ public class PiggiBankWindow : MonoBehaviour
     public void ClameReward()
     {
         Account.Coins += Account.IncomePerSecond * secondsNoBoost + Account.IncomePerSecond * secondsDoubleCoinsBoost * 2;
+        Account.LastLoginDate = DateTime.Now;
         HUD.Instance().OnPiggiBank();
     }
 

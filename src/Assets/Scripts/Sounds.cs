@@ -131,7 +131,7 @@ public class Sounds : MonoBehaviour {
             do
             {
                 rnd = Random.Range(0, clickCharacter.Length);
-            } while (rnd == prevSound);
+            } while (rnd == prevSound && clickCharacter.Length > 1);
             prevSound = rnd;
             audioSounds.PlayOneShot(clickCharacter[rnd]);
         }

@@ -41,6 +41,7 @@ public class CharacterShopWindow : MonoBehaviour
 				var item = gameObject.transform.Find("Background/PanelItems/Item-" + i);
 				if (item != null)
 				{
+                    item.parent = null;
                     UnityEngine.Object.Destroy(item.gameObject);
 				}
             }

@@ -70,6 +70,8 @@ public class UIHitAlphaTest : MonoBehaviour
 		pos -= Vector3.Dot (pos - v1, f) * f;
 		float x = (pos.x - v2.x) / (v3.x - v2.x);
 		float y = (pos.y - v1.y) / (v2.y - v1.y);
+		if (x < 0f || x > 1f || y < 0f || y > 1f)
+			return false;
 		Vector2 texCoord = new Vector2 (uv2.x + (uv3.x - uv2.x) * x, uv1.y + (uv2.y - uv1.y) * y);
 		return (tex.GetPixel ((int)(texCoord.x * tex.width), (int)(texCoord.y * tex.height)).a >= threshold);
 	}
