@@ -72,7 +72,7 @@ public class ShopTests
         var output = Fresh.Output();
         Host.Run("click PremiumShop DoubleCoins");
         Host.Run("wait 1");
-        Assert.InRange(GameController.Instance().DoubleCointTimer, 7190, 7200);
+        Assert.InRange(GameController.Instance().DoubleCoinsTimer, 7190, 7200);
         Assert.False(shop.gameObject.activeSelf);
         Assert.Contains("[Analytics] CallRewardedAd type=DoubleCoins", output.ToString());
     }

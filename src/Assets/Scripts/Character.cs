@@ -64,10 +64,10 @@ public class Character : MonoBehaviour
         int unlockedLevel = 0;
         if (level > Account.MAX_LEVEL[0])
         {
-            var tmp = Mathf.FloorToInt((level - 1) / (float)Account.MAX_LEVEL[0]);
+            var location = Mathf.FloorToInt((level - 1) / (float)Account.MAX_LEVEL[0]);
             for (int i = 0; i < Account.UnlockedLocations.Count; i++)
             {
-                if (Account.UnlockedLocations[i] == tmp)
+                if (Account.UnlockedLocations[i] == location)
                 {
                     unlockedLevel = i;
                     break;
@@ -190,19 +190,19 @@ public class Character : MonoBehaviour
         go.transform.localPosition = new Vector3(-180, size.y - 50, 0);
         Destroy(go, 1);
 
-        int muliplier = 1;
+        int multiplier = 1;
         if (level == Account.MAX_LEVEL[locationId])
         {
             // Last char in loc, bonus!
-            muliplier = GameController.Instance().AmountOfLastCharsInLoc(level);
+            multiplier = GameController.Instance().AmountOfLastCharsInLoc(level);
         }
 
         if (Random.Range(0, 100) < 15) // 15% x2
-            muliplier *= 2;
+            multiplier *= 2;
 
-        long coins = Coins * muliplier;
+        long coins = Coins * multiplier;
 
-        if (GameController.Instance().DoubleCointTimer > 0)
+        if (GameController.Instance().DoubleCoinsTimer > 0)
             coins *= 2;
 
         go.GetComponentInChildren<UILabel>().text = Account.FormatCoins(coins);

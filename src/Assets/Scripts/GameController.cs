@@ -55,7 +55,7 @@ public class GameController : MonoBehaviour
         if (OnBoxSpawnTimer != null)
             OnBoxSpawnTimer(CurrentSpawnDelay, spawnDelay);
         if (OnDoubleCoinsTimer != null)
-            OnDoubleCoinsTimer(DoubleCointTimer, Account.DOUBLE_COINS_TIME);
+            OnDoubleCoinsTimer(DoubleCoinsTimer, Account.DOUBLE_COINS_TIME);
     }
 
     void OnApplicationPause(bool paused)
@@ -76,7 +76,7 @@ public class GameController : MonoBehaviour
         Account.Save();
     }
 
-    public float DoubleCointTimer
+    public float DoubleCoinsTimer
     {
         get { return (float)Math.Max(0, Account.DOUBLE_COINS_TIME - (DateTime.Now - Account.DoubleCoinsStartDate).TotalSeconds); }
     }

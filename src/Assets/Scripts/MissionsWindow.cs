@@ -42,8 +42,8 @@ public class MissionsWindow : MonoBehaviour
             else
                 missionTimeHours = 6;
 
-            System.DateTime missionEndTime = Account.MissionStartDate;
-            bool missionComplete = missionEndTime.AddHours(missionTimeHours) < System.DateTime.Now;
+            System.DateTime missionStartTime = Account.MissionStartDate;
+            bool missionComplete = missionStartTime.AddHours(missionTimeHours) < System.DateTime.Now;
             SetMissionContent(missionComplete);
         }
     }
@@ -77,12 +77,12 @@ public class MissionsWindow : MonoBehaviour
         else
             missionTimeHours = 6;
 
-        System.DateTime missionEndTime = Account.MissionStartDate;
-        bool missionComplete = missionEndTime.AddHours(missionTimeHours) < System.DateTime.Now;
+        System.DateTime missionStartTime = Account.MissionStartDate;
+        bool missionComplete = missionStartTime.AddHours(missionTimeHours) < System.DateTime.Now;
 
         if (!missionComplete)
         {
-            timeLabel.text = I18n.GetString("ui.quests_remaining_time") + " " + missionEndTime.AddHours(missionTimeHours).Subtract(System.DateTime.Now).ToString("hh\\:mm\\:ss");
+            timeLabel.text = I18n.GetString("ui.quests_remaining_time") + " " + missionStartTime.AddHours(missionTimeHours).Subtract(System.DateTime.Now).ToString("hh\\:mm\\:ss");
         }
         else
         {
@@ -304,12 +304,12 @@ public class MissionsWindow : MonoBehaviour
         else
             missionTimeHours = 6;
 
-        System.DateTime missionEndTime = Account.MissionStartDate;
-        bool missionComplete = missionEndTime.AddHours(missionTimeHours) < System.DateTime.Now;
+        System.DateTime missionStartTime = Account.MissionStartDate;
+        bool missionComplete = missionStartTime.AddHours(missionTimeHours) < System.DateTime.Now;
 
         if (missionComplete)
             return -1; // т.е. миссия уже завершена
 
-        return (int)((missionEndTime.AddHours(missionTimeHours) - System.DateTime.Now).TotalSeconds);
+        return (int)((missionStartTime.AddHours(missionTimeHours) - System.DateTime.Now).TotalSeconds);
     }
 }

@@ -65,10 +65,10 @@ public class PremiumShop : MonoBehaviour
         }
 
 
-        int piggIBankCost = Account.PiggiBankLevel < Account.PIGGIBANK_SECONDS_PER_LEVEL_UPGRADE_PRICE.Length ?
+        int piggiBankCost = Account.PiggiBankLevel < Account.PIGGIBANK_SECONDS_PER_LEVEL_UPGRADE_PRICE.Length ?
             Account.PIGGIBANK_SECONDS_PER_LEVEL_UPGRADE_PRICE[Account.PiggiBankLevel] : 0;
-        piggiBankPrice.text = Account.FormatCoins(Mathf.Abs(piggIBankCost));
-        piggiBankPriceIcon.spriteName = piggIBankCost < 0 ? "neko" : "coin";
+        piggiBankPrice.text = Account.FormatCoins(Mathf.Abs(piggiBankCost));
+        piggiBankPriceIcon.spriteName = piggiBankCost < 0 ? "neko" : "coin";
         piggiBankPriceIcon.aspectRatio = (float)piggiBankPriceIcon.GetAtlasSprite().width / piggiBankPriceIcon.GetAtlasSprite().height;
         piggiBankPriceIcon.SetDimensions(0, 78);
 

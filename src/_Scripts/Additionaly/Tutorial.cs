@@ -60,9 +60,9 @@ public class Tutorial : MonoBehaviour
 			if (!hasMapMissionHand)
 			{
 				hasMapMissionHand = true;
-				GameObject githandclock = Instantiate(handClick, HUD.Instance().mapButton.transform);
-				githandclock.transform.localPosition = new Vector3(50.0f, 50.0f, 0.0f);
-				Destroy(githandclock, 5.0f);
+				GameObject handClickCopy = Instantiate(handClick, HUD.Instance().mapButton.transform);
+				handClickCopy.transform.localPosition = new Vector3(50.0f, 50.0f, 0.0f);
+				Destroy(handClickCopy, 5.0f);
 			}
 
 			handClick.transform.parent = HUD.Instance().mapWindow.transform.Find("ButtonMissions");
@@ -170,7 +170,7 @@ public class Tutorial : MonoBehaviour
 
 		//set some money to have enough to buy something in shop
 		Account.Coins = Account.Coins < 500 ? 500 : Account.Coins;
-		tmpCoins = Account.Coins;
+		lastCoins = Account.Coins;
 
 		Account.OnCoinsChanged += Account_OnCoinsChanged2;
 		HUD.Instance ().buyCharacterButton.SetActive (true);
@@ -180,9 +180,9 @@ public class Tutorial : MonoBehaviour
 		if (!hasShopBtnHand)
 		{
 			hasShopBtnHand = true;
-			GameObject githandclock = Instantiate(handClick, HUD.Instance().buyCharacterButton.transform);
-			githandclock.transform.localPosition = new Vector3(150.0f, 50.0f, 0.0f);
-			Destroy(githandclock, 5.0f);
+			GameObject handClickCopy = Instantiate(handClick, HUD.Instance().buyCharacterButton.transform);
+			handClickCopy.transform.localPosition = new Vector3(150.0f, 50.0f, 0.0f);
+			Destroy(handClickCopy, 5.0f);
 		}
 		handClick.transform.parent = HUD.Instance().buyCharacterWindow.transform.Find("Background/PanelItems/Item-0/ButtonBuy-0");
 		handClick.transform.localPosition = new Vector3(100.0f, -20.0f, 0.0f);
@@ -190,7 +190,7 @@ public class Tutorial : MonoBehaviour
 
 	private void Account_OnCoinsChanged2(long obj)
 	{
-		if (obj < tmpCoins)
+		if (obj < lastCoins)
 		{
 			GameController.Instance ().CurrentSpawnDelay = 0.0f;
 			handClick.SetActive(false);
@@ -202,7 +202,7 @@ public class Tutorial : MonoBehaviour
 		}
 		else
 		{
-			tmpCoins = obj;
+			lastCoins = obj;
 		}
 	}
 
@@ -218,5 +218,5 @@ public class Tutorial : MonoBehaviour
 		}
 	}
 
-	double tmpCoins = 0;
+	double lastCoins = 0;
 }
