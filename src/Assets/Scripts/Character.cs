@@ -78,9 +78,8 @@ public class Character : MonoBehaviour
         return unlockedLevel;
     }
 
-    static double CoinsOnLevelRaw(int charLevel, float mult = Account.PROFIT_MULT)
+    static double CoinsOnLevelRaw(int level, float mult = Account.PROFIT_MULT)
     {
-        int level = charLevel;
         if (level <= 0)
             return 0;
         if (level == 1)

@@ -13,22 +13,21 @@ public class PiggiBankWindow : MonoBehaviour
 
     private void OnEnable()
     {
-        totalSeconds = (int) Mathf.Clamp((float)(DateTime.Now.Subtract(Account.LastLoginDate).TotalSeconds), 0f, (float)Account.PIGGIBANK_SECONDS_PER_LEVEL[Account.PiggiBankLevel]);
+        totalSeconds = (int) Mathf.Clamp((float)(DateTime.Now.Subtract(Account.LastLoginDate).TotalSeconds), 0f, Account.PIGGIBANK_SECONDS_PER_LEVEL[Account.PiggiBankLevel]);
         secondsNoBoost = totalSeconds;
 
 
         var boostFrom = Account.DoubleCoinsStartDate > Account.LastLoginDate ? Account.DoubleCoinsStartDate : Account.LastLoginDate;
-        secondsDoubleCoinsBoost = (int)(Account.DoubleCoinsStartDate.AddSeconds(7200) - boostFrom).TotalSeconds;
+        secondsDoubleCoinsBoost = (int)(Account.DoubleCoinsStartDate.AddSeconds(Account.DOUBLE_COINS_TIME) - boostFrom).TotalSeconds;
         secondsDoubleCoinsBoost = (secondsDoubleCoinsBoost > 0 ? secondsDoubleCoinsBoost : 0);
-        var aaa = (int)(boostFrom.AddSeconds(secondsDoubleCoinsBoost) - DateTime.Now).TotalSeconds;
-        secondsDoubleCoinsBoost = (aaa > 0 ? secondsDoubleCoinsBoost - aaa : secondsDoubleCoinsBoost);
+        var secondsBoostLeft = (int)(boostFrom.AddSeconds(secondsDoubleCoinsBoost) - DateTime.Now).TotalSeconds;
+        secondsDoubleCoinsBoost = (secondsBoostLeft > 0 ? secondsDoubleCoinsBoost - secondsBoostLeft : secondsDoubleCoinsBoost);
         secondsDoubleCoinsBoost = Mathf.Clamp(secondsDoubleCoinsBoost, 0, totalSeconds);
         secondsNoBoost = secondsNoBoost - secondsDoubleCoinsBoost;
 
         var t = TimeSpan.FromSeconds(totalSeconds);
         timeLabel.text = t.ToString("hh\\:mm\\:ss") + "/\n" + TimeSpan.FromSeconds(Account.PIGGIBANK_SECONDS_PER_LEVEL[Account.PiggiBankLevel]).ToString("hh\\:mm\\:ss");
-        var sss = Account.FormatCoins(Account.IncomePerSecond * secondsNoBoost + Account.IncomePerSecond * secondsDoubleCoinsBoost * 2);
-        goldLabel.text = sss;
+        goldLabel.text = Account.FormatCoins(Account.IncomePerSecond * secondsNoBoost + Account.IncomePerSecond * secondsDoubleCoinsBoost * 2);
     }
 
 

@@ -332,7 +332,7 @@ public class HUD : MonoBehaviour
             icon.atlas = charAtlases[Mathf.FloorToInt((float)index / 12)] as INGUIAtlas;
             icon.spriteName = "char-" + (index + 1);
             icon.SetDimensions((int)(icon.GetAtlasSprite().width * 1.4f), (int)(icon.GetAtlasSprite().height * 1.4f));
-            icon.aspectRatio = (float)icon.GetAtlasSprite().width / (float)icon.GetAtlasSprite().height;
+            icon.aspectRatio = (float)icon.GetAtlasSprite().width / icon.GetAtlasSprite().height;
             characterPreviewWindow.transform.Find("Background/TitleLabel").gameObject.GetComponent<UILabel>().text = I18n.GetString(string.Format("ui.char_title_{0}", index + 1));
             characterPreviewWindow.transform.Find("Background/DescriptionLabel").gameObject.GetComponent<UILabel>().text = I18n.GetString(string.Format("ui.char_desc_{0}", index + 1));
             TweenWindow(characterPreviewWindow);
@@ -356,7 +356,7 @@ public class HUD : MonoBehaviour
             icon.atlas = charAtlases[locationId] as INGUIAtlas;
             icon.spriteName = "char-" + level;
             icon.SetDimensions(icon.GetAtlasSprite().width, icon.GetAtlasSprite().height);
-            icon.aspectRatio = (float)icon.GetAtlasSprite().width / (float)icon.GetAtlasSprite().height;
+            icon.aspectRatio = (float)icon.GetAtlasSprite().width / icon.GetAtlasSprite().height;
 
             unlockedCharWindow.transform.Find("Background/TitleLabel").gameObject.GetComponent<UILabel>().text = I18n.GetString(string.Format("ui.char_title_{0}", level));
             TweenWindow(unlockedCharWindow);
@@ -368,7 +368,7 @@ public class HUD : MonoBehaviour
                 var charIcon = unlockedCharWindow.transform.Find(string.Format("Background/ProgressBar/Char{0}", i + 1)).GetComponent<UISprite>();
                 charIcon.atlas = Instance().charAtlases[locationId] as INGUIAtlas;
                 charIcon.spriteName = "char-" + (Mathf.FloorToInt((level - 1) / (float)6) * 6 + i + 1);
-                charIcon.aspectRatio = (float)charIcon.GetAtlasSprite().width / (float)charIcon.GetAtlasSprite().height;
+                charIcon.aspectRatio = (float)charIcon.GetAtlasSprite().width / charIcon.GetAtlasSprite().height;
                 charIcon.MakePixelPerfect();
                 charIcon.height = charIcon.aspectRatio > 1 ? 100 : 150;
 

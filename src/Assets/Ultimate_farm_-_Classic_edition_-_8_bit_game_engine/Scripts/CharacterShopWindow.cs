@@ -112,7 +112,7 @@ public class CharacterShopWindow : MonoBehaviour
 			clone.transform.Find("ButtonBuy-ads-0").name = "ButtonBuy-ads-" + i;
             
             clone.transform.Find("NameLabel").GetComponent<UILabel>().text = I18n.GetString(string.Format("ui.char_title_{0}", i + 1));
-			clone.transform.Find("IncomLabel").GetComponent<UILabel>().text = Account.FormatCoins(Character.CoinsOnLevel(i + 1, 2.1f)) + I18n.GetString("ui.char_shop_coinspersec");
+			clone.transform.Find("IncomLabel").GetComponent<UILabel>().text = Account.FormatCoins(Character.CoinsOnLevel(i + 1, Account.PROFIT_MULT)) + I18n.GetString("ui.char_shop_coinspersec");
             
             var spriteName = String.Format("char-{0}", j);
 
